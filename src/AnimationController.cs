@@ -12,6 +12,8 @@ public class AnimationController : MonoBehaviour
 
     // Start is called before the first frame update
     void Start(){
+        ResetEffects();
+        StartCoroutine(UpdateEffects());
     }
 
     /// <summary>
