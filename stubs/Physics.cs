@@ -74,7 +74,7 @@ namespace UnityEngine
                     {
                         if (gap >= capsule.radius) touching.Remove((box, capsule));
                         else if (touching.Add((box, capsule)))
-                            foreach (var behaviour in Engine.components.OfType<MonoBehaviour>().Where(b => b.gameObject == box.gameObject).ToList())
+                            foreach (var behaviour in box.gameObject.components.OfType<MonoBehaviour>().ToList())
                                 Engine.Send(behaviour, "OnTriggerEnter", capsule);
                         continue;
                     }

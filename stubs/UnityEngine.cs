@@ -27,7 +27,7 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        readonly List<Component> components = new();
+        internal readonly List<Component> components = new();
         public Transform transform { get; }
         public GameObject(string name)
         {
