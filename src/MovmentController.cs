@@ -33,6 +33,7 @@ public class MovmentController : MonoBehaviour
     GameObject playerCamera;
 
     Vector2 input;
+    Vector2 lookDelta;
 
     float currentRoll;
     float targetRoll;
@@ -223,7 +224,8 @@ public class MovmentController : MonoBehaviour
         
     }
     void ProcessCameraRotation(){
-        Vector2 mouseMovment = MovmentConfig.LookSensitivity*Look.action.ReadValue<Vector2>();
+        Vector2 mouseMovment = MovmentConfig.LookSensitivity*lookDelta;
+        lookDelta = Vector2.zero;
 
         playerRB.rotation = Quaternion.Euler(0, transform.rotation.eulerAngles.y + mouseMovment.x, 0);
         
@@ -262,6 +264,10 @@ public class MovmentController : MonoBehaviour
         // Drag acts on velocity relative to the surface, so riding a moving platform keeps its
         // speed; drag·deltaTime above 1 reverses it.
         playerRB.velocity = EnviromentVelocity + (playerRB.velocity - EnviromentVelocity)*(1-Time.deltaTime*drag);
+    }
+    void Update(){
+        // Mouse delta is per frame: it is summed here and spent by the next physics step.
+        lookDelta += Look.action.ReadValue<Vector2>();
     }
     void FixedUpdate(){
         // State must update first since every later step reads Grounded, WallRunning and drag.

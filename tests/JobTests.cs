@@ -50,7 +50,7 @@ public class JobTests
     {
         Cursor.lockState = CursorLockMode.None;
         level.Look.SetValue(new Vector2(1, 1));
-        Run(5);
+        Run(6);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.Equal(10, level.Player.transform.rotation.eulerAngles.y, 0.01);
         Assert.Equal(10, level.Camera.transform.localRotation.eulerAngles.x, 0.01);
