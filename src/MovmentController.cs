@@ -265,6 +265,11 @@ public class MovmentController : MonoBehaviour
         // speed; drag·deltaTime above 1 reverses it.
         playerRB.velocity = EnviromentVelocity + (playerRB.velocity - EnviromentVelocity)*(1-Time.deltaTime*drag);
     }
+    void OnDestroy(){
+        Jump.action.started -= JumpHandler;
+        GrabSlide.action.started -= GrabSlideHandler;
+        GrabSlide.action.canceled -= GrabSlideHandler;
+    }
     void Update(){
         // Mouse delta is per frame: it is summed here and spent by the next physics step.
         lookDelta += Look.action.ReadValue<Vector2>();
