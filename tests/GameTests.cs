@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test plays the example's level, freshly built, through the player's input actions.
-public class JobTests
+public class GameTests
 {
     readonly Level level = Level.Build();
     Rigidbody Body => level.Body;
